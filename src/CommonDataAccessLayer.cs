@@ -256,11 +256,13 @@ namespace Brarolio.Service_DataAccessLayer
                         cmd.CommandText = commandKey;
                         if (isStatuscode)
                         {
-                            cmd.Parameters.Add("@statusCode", SqlDbType.Bit).Value = 0;
+                            cmd.Parameters.Add("@statusCode", SqlDbType.Int).Value = 0;
+                            cmd.Parameters["@statusCode"].Direction = ParameterDirection.Output;
                         }
                         if (isReturnmsg)
                         {
-                            cmd.Parameters.Add("@returnMessage", SqlDbType.VarChar).Value = DBNull.Value;
+                            cmd.Parameters.Add("@returnMessage", SqlDbType.NVarChar, 500).Value = DBNull.Value;
+                            cmd.Parameters["@returnMessage"].Direction = ParameterDirection.Output;
                         }
                         cmd.ExecuteNonQuery();
                         if (isStatuscode)

@@ -1,14 +1,86 @@
-using Brarolio.Service_DataAccessLayer;
+using System.Data;
+using System.Data.SqlClient;
 using Xunit;
+using static Brarolio.Service_DataAccessLayer.Tests.StandInFixture;
 
 namespace Brarolio.Service_DataAccessLayer.Tests
 {
+    [Collection("StandIn")]
     public class CommonTests
     {
-        [Fact]
-        public void EmptyTokenIsNotValid()
+        private readonly CommonDataAccessLayer common = new CommonDataAccessLayer();
+
+        private static SqlCommand TokenCommand(string token)
         {
-            Assert.False(new CommonDataAccessLayer().IsTokenValid(""));
+            var cmd = new SqlCommand { CommandType = CommandType.StoredProcedure };
+            cmd.Parameters.Add("@tokenID", SqlDbType.UniqueIdentifier).Value = new Guid(token);
+            cmd.Parameters.Add("@interval", SqlDbType.Int).Value = 240;
+            return cmd;
+        }
+
+        private static SqlConnection Open()
+        {
+            var con = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["GridConnection"].ConnectionString);
+            con.Open();
+            return con;
+        }
+
+        [Fact]
+        public void IsTokenValidAcceptsOnlyAKnownToken()
+        {
+            Assert.False(common.IsTokenValid(""));
+            Assert.True(common.IsTokenValid(Token));
+            Assert.False(common.IsTokenValid(Guid.NewGuid().ToString()));
+        }
+
+        [Fact]
+        public void AddUpdateDataGivesTheProcedureStatusAndMessage()
+        {
+            var own = common.AddUpdateData("dbo.Proc_BOS_Auth_ValidateToken", TokenCommand(Token), true, true);
+            Assert.Equal((1, 1, "Token is Valid"), (own.Status, own.RData, own.RCode));
+
+            using var con = Open();
+            var cmd = TokenCommand(Guid.NewGuid().ToString());
+            cmd.Connection = con;
+            var onCallers = common.AddUpdateData("dbo.Proc_BOS_Auth_ValidateToken", ref cmd, true, true);
+            Assert.Equal((0, "Token is Invalid"), (onCallers.Status, onCallers.RCode));
+        }
+
+        [Fact]
+        public void AddUpdateDataGridApiGivesTheProcedureStatusAndMessage()
+        {
+            var plain = common.AddUpdateDataGridApi("dbo.Proc_BOS_Auth_ValidateToken", TokenCommand(Token), true, true);
+            Assert.Equal((1, 1, "Token is Valid", "Token is Valid"), (plain.Data, plain.Status, plain.Message, plain.RCode));
+
+            var cmd = TokenCommand(Guid.NewGuid().ToString());
+            var byRef = common.AddUpdateDataGridApi("dbo.Proc_BOS_Auth_ValidateToken", ref cmd, true, true);
+            Assert.Equal((0, "Token is Invalid"), (byRef.Data, byRef.Message));
+        }
+
+        [Fact]
+        public void FetchDataGivesTheProcedureStatusAndMessage()
+        {
+            var own = common.FetchData("dbo.Proc_BOS_Auth_ValidateToken", TokenCommand(Token), true, true);
+            Assert.Equal((1, "Token is Valid"), (own.Status, own.Message));
+            Assert.NotNull(own.RData);
+
+            using var con = Open();
+            var cmd = TokenCommand(Token);
+            cmd.Connection = con;
+            var onCallers = common.FetchData("dbo.Proc_BOS_Auth_ValidateToken", ref cmd, true, true);
+            Assert.Equal((1, "Token is Valid"), (onCallers.Status, onCallers.RCode));
+        }
+
+        [Fact]
+        public void FetchDataOfAnUnknownProcedureGivesMinusOneAndNoData()
+        {
+            using var con = Open();
+            var cmd = TokenCommand(Token);
+            cmd.Connection = con;
+            var response = common.FetchData("dbo.Proc_Unknown", ref cmd, true, true);
+            Assert.Equal(-1, response.Status);
+            Assert.Null(response.RData);
+            Assert.Contains("Could not find stored procedure", response.Message);
         }
     }
 }
