@@ -51,7 +51,7 @@ namespace Brarolio.Service_DataAccessLayer
                     // Parent, type code, thumbnail and context are sent only when non-empty.
                     // Omitting the parameter leaves the procedure's own default in force; it does
                     // not pass an explicit NULL.
-                    objSqlCommand.Parameters.Add("@parentId", SqlDbType.UniqueIdentifier).Value = newFolderDetails.ParentId;
+                    objSqlCommand.Parameters.Add("@parentId", SqlDbType.UniqueIdentifier).Value = Guid.Parse(newFolderDetails.ParentId);
                 }
                 if (!string.IsNullOrEmpty(newFolderDetails.AssetTypeCode))
                 {
@@ -63,7 +63,7 @@ namespace Brarolio.Service_DataAccessLayer
                 }
                 if (!string.IsNullOrEmpty(newFolderDetails.ContextID))
                 {
-                    objSqlCommand.Parameters.Add("@contextID", SqlDbType.UniqueIdentifier).Value = newFolderDetails.ContextID;
+                    objSqlCommand.Parameters.Add("@contextID", SqlDbType.UniqueIdentifier).Value = Guid.Parse(newFolderDetails.ContextID);
                 }
                 // Client, token and user ids are required. Guid.Parse throws on null or badly
                 // formed text, and that lands in the catch below as "Error Occurred".
