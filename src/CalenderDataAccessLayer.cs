@@ -546,8 +546,6 @@ namespace Brarolio.Service_DataAccessLayer
 
                 objCommand.Parameters.Add("@createdBy", SqlDbType.NVarChar).Value = appointments.CreatedBy;
 
-                objCommand.Parameters.Add("@status", SqlDbType.NVarChar).Value = appointments.Status;
-                objCommand.Parameters.Add("@location", SqlDbType.NVarChar).Value = appointments.Location;
                 objCommand.Parameters.Add("@eventType", SqlDbType.NVarChar).Value = appointments.EventType;
 
                 // Attachment, group and instance parameters are always sent as database nulls from
