@@ -30,9 +30,10 @@ public sealed class ProcResult
     /// <summary>Output parameter values by name without '@'.</summary>
     public Row Out { get; } = new();
 
+    // The rows are copied, so that they are sent as they stand while the call still holds the lock.
     public ProcResult Set(string schema, params IEnumerable<Row> rows)
     {
-        Sets.Add(new ResultSet(schema, rows.ToList()));
+        Sets.Add(new ResultSet(schema, rows.Select(row => new Row(row)).ToList()));
         return this;
     }
 

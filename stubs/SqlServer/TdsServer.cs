@@ -50,7 +50,7 @@ public sealed class TdsServer : IDisposable
                     byte[] answer = type switch
                     {
                         0x12 => Prelogin(),
-                        0x10 => Login(),
+                        0x10 => Login(BitConverter.ToInt32(payload, 8)),
                         0x03 => Rpc(payload),
                         _ => Error(0, "Only stored procedure calls are served.", ""),
                     };
@@ -131,7 +131,7 @@ public sealed class TdsServer : IDisposable
         return options.ToArray();
     }
 
-    private static byte[] Login()
+    private static byte[] Login(int packetSize)
     {
         var w = new BinaryWriter(new MemoryStream());
         EnvChange(w, 1, BVarChar("Grid"), BVarChar("master"));
@@ -143,7 +143,7 @@ public sealed class TdsServer : IDisposable
         w.Write(new byte[] { 0x74, 0x00, 0x00, 0x04 });
         w.Write(program);
         w.Write(new byte[] { 15, 0, 0x07, 0xD0 });
-        EnvChange(w, 4, BVarChar("8000"), BVarChar("4096"));
+        EnvChange(w, 4, BVarChar(packetSize.ToString()), BVarChar("4096"));
         Done(w, 0xFD, 0, 0, 0);
         return ((MemoryStream)w.BaseStream).ToArray();
     }
