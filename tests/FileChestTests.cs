@@ -16,11 +16,13 @@ namespace Brarolio.Service_DataAccessLayer.Tests
 
         private string NewFolder() => MakeFolder("Folder " + Guid.NewGuid()).RData.AssetId;
 
-        private string AddFile(string folderId, string name)
+        private ResponseDTO<FileDetailsDTO[]> Add(string folderId, string name)
         {
             var file = new FileDetailsDTO { AssetName = name, ParentId = folderId, Size = "2048", Extension = ".jpg", PathToFetch = "/files/" + name, Thumbnail = "/thumbs/" + name, ClientId = Client, TokenID = Token, UserUniqueID = User };
-            return dams.AddFiles(new[] { file }).RData[0].AssetId;
+            return dams.AddFiles(new[] { file });
         }
+
+        private string AddFile(string folderId, string name) => Add(folderId, name).RData[0].AssetId;
 
         private List<FileDetailsDTO> List(string folderId)
         {
@@ -56,7 +58,7 @@ namespace Brarolio.Service_DataAccessLayer.Tests
         public void AddFilesListsTheFileWithWhatWasSent()
         {
             string folder = NewFolder();
-            var added = dams.AddFiles(new[] { new FileDetailsDTO { AssetName = "front.jpg", ParentId = folder, Size = "2048", Extension = ".jpg", PathToFetch = "/files/front.jpg", ClientId = Client, TokenID = Token, UserUniqueID = User } });
+            var added = Add(folder, "front.jpg");
             Assert.Equal("success", added.Message);
 
             var file = Assert.Single(List(folder));
