@@ -714,7 +714,7 @@ namespace Brarolio.Service_DataAccessLayer
                 }
 
                 // Type-specific details are read from the first row of the second table only.
-                if (ds.RData.Tables.Count > 1)
+                if (ds.RData.Tables.Count > 1 && objAppointment != null && ds.RData.Tables[1].Rows.Count > 0)
                 {
                     DataTable dtEventDetails = ds.RData.Tables[1];
 

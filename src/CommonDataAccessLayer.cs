@@ -81,9 +81,8 @@ namespace Brarolio.Service_DataAccessLayer
             {
                 using (SqlConnection con = new SqlConnection(connectionString))
                 {
-                    // Everything from Open onward is caught and logged here, and the response then
-                    // keeps its default values. The outer catch sets -1 only for failures raised
-                    // before this block, such as constructing the connection.
+                    // Everything from Open onward is logged here and passed on to the outer catch,
+                    // which sets -1.
                     try
                     {
                         con.Open();
@@ -91,11 +90,12 @@ namespace Brarolio.Service_DataAccessLayer
                         cmd.CommandText = commandKey;
                         if (isStatuscode)
                         {
-                            cmd.Parameters.Add("@statusCode", SqlDbType.Bit).Value = 0;
+                            cmd.Parameters.Add("@statusCode", SqlDbType.Int).Value = 0;
+                            cmd.Parameters["@statusCode"].Direction = ParameterDirection.Output;
                         }
                         if (isReturnmsg)
                         {
-                            cmd.Parameters.Add("@returnMessage", SqlDbType.VarChar).Value = DBNull.Value;
+                            cmd.Parameters.Add("@returnMessage", SqlDbType.VarChar, 500).Value = DBNull.Value;
                             cmd.Parameters["@returnMessage"].Direction = ParameterDirection.Output;
                         }
                         cmd.ExecuteNonQuery();
@@ -112,6 +112,7 @@ namespace Brarolio.Service_DataAccessLayer
                     catch (Exception ex2)
                     {
                         LogHelper.WriteErrorLog(ex2);
+                        throw;
                     }
                     finally
                     {
@@ -130,8 +131,7 @@ namespace Brarolio.Service_DataAccessLayer
         }
         /// <summary>
         /// A status bit of true becomes 1 and false becomes 0, and it is copied into both Status
-        /// and RData. If the procedure fails, the inner catch logs the error and both fields stay
-        /// at their defaults.
+        /// and RData. If the procedure fails, both fields are -1.
         /// </summary>
         public ResponseDTO<int> AddUpdateData(string commandKey, SqlCommand cmd, bool isReturnmsg, bool isStatuscode)
         {
@@ -173,6 +173,7 @@ namespace Brarolio.Service_DataAccessLayer
                     catch (Exception ex2)
                     {
                         LogHelper.WriteErrorLog(ex2);
+                        throw;
                     }
                     finally
                     {
@@ -282,6 +283,7 @@ namespace Brarolio.Service_DataAccessLayer
                     catch (Exception ex2)
                     {
                         LogHelper.WriteErrorLog(ex2);
+                        throw;
                     }
                     finally
                     {
@@ -327,8 +329,8 @@ namespace Brarolio.Service_DataAccessLayer
                         if (isStatuscode)
                         {
                             // Convert.ToInt32 on the text form throws if the output is DBNull,
-                            // because it becomes an empty string. The inner catch logs that, and
-                            // Data stays 0.
+                            // because it becomes an empty string. The catches log that, and Data
+                            // becomes -1.
                             response.Data = Convert.ToInt32(cmd.Parameters["@statusCode"].Value.ToString());
                             response.Status = response.Data;
                             response.Message = cmd.Parameters["@statusCode"].Value.ToString();
@@ -342,6 +344,7 @@ namespace Brarolio.Service_DataAccessLayer
                     catch (Exception ex2)
                     {
                         LogHelper.WriteErrorLog(ex2);
+                        throw;
                     }
                     finally
                     {
@@ -398,8 +401,8 @@ namespace Brarolio.Service_DataAccessLayer
                             response.RCode = cmd.Parameters["@returnMessage"].Value.ToString();
                             response.Message = response.RCode;
                         }
-                        // RData is assigned only after a successful Fill. If the inner catch runs,
-                        // RData stays at its default and Status stays 0.
+                        // RData is assigned only after a successful Fill. If anything fails, the
+                        // outer catch sets Status -1 and RData null.
                         response.RData = ds;
                     }
                     catch (Exception ex)
@@ -408,6 +411,7 @@ namespace Brarolio.Service_DataAccessLayer
                         // The procedure name is logged with the exception so the failing call can
                         // be identified.
                         LogHelper.WriteErrorLog("Executing Script: " + sp);
+                        throw;
                     }
                     finally
                     {

@@ -230,7 +230,7 @@ namespace Brarolio.Service_DataAccessLayer
                                     Displayname = dt.Rows[ictr]["DisplayName"] == null ? "" : dt.Rows[ictr]["DisplayName"].ToString(),
                                     Extension = dt.Rows[ictr]["Extensions"] == null ? "" : dt.Rows[ictr]["Extensions"].ToString(),
                                     ExtensionOld = dt.Rows[ictr]["Extensions_old"] == null ? "" : dt.Rows[ictr]["Extensions_old"].ToString(),
-                                    IsActive = dt.Rows[ictr]["IsActive"] != null && Convert.ToBoolean(dt.Rows[ictr]["IsActive"]),
+                                    IsActive = dt.Rows[ictr]["IsActive"] != DBNull.Value && Convert.ToBoolean(dt.Rows[ictr]["IsActive"]),
                                     IsShared = dt.Rows[ictr]["IsShared"] == null ? "" : dt.Rows[ictr]["IsShared"].ToString(),
                                     LabelID = dt.Rows[ictr]["LabelID"] == null ? "" : dt.Rows[ictr]["LabelID"].ToString(),
                                     LabelName = dt.Rows[ictr]["LabelName"] == null ? "" : dt.Rows[ictr]["LabelName"].ToString(),
@@ -246,8 +246,8 @@ namespace Brarolio.Service_DataAccessLayer
                                     UserUniqueID = dt.Rows[ictr]["UserUniqueID"] == null ? "" : dt.Rows[ictr]["UserUniqueID"].ToString(),
                                     ViewCount = dt.Rows[ictr]["ViewCount"] == null ? "" : dt.Rows[ictr]["ViewCount"].ToString(),
                                     IsCheckin = dt.Rows[ictr]["IsCheckIn"] == null ? "" : dt.Rows[ictr]["IsCheckIn"].ToString(),
-                                    IsDeleted = dt.Rows[ictr]["IsDeleted"] == null ? 0 : Convert.ToInt32(dt.Rows[ictr]["IsDeleted"]),
-                                    IsFolder = dt.Rows[ictr]["IsFolder"] != null && Convert.ToBoolean(dt.Rows[ictr]["IsFolder"]),
+                                    IsDeleted = dt.Rows[ictr]["IsDeleted"] == DBNull.Value ? 0 : Convert.ToInt32(dt.Rows[ictr]["IsDeleted"]),
+                                    IsFolder = dt.Rows[ictr]["IsFolder"] != DBNull.Value && Convert.ToBoolean(dt.Rows[ictr]["IsFolder"]),
                                 }
                             });
                         }
@@ -479,7 +479,7 @@ namespace Brarolio.Service_DataAccessLayer
                             CustomLogo = dt.Rows[0]["CustomLogo"] == null ? "" : dt.Rows[0]["CustomLogo"].ToString(),
                             Description = dt.Rows[0]["Description"] == null ? "" : dt.Rows[0]["Description"].ToString(),
                             Extension = dt.Rows[0]["Extensions"] == null ? "" : dt.Rows[0]["Extensions"].ToString(),
-                            IsActive = dt.Rows[0]["IsActive"] != null && Convert.ToBoolean(dt.Rows[0]["IsActive"]),
+                            IsActive = dt.Rows[0]["IsActive"] != DBNull.Value && Convert.ToBoolean(dt.Rows[0]["IsActive"]),
                             IsShared = dt.Rows[0]["IsShared"] == null ? "" : dt.Rows[0]["IsShared"].ToString(),
                             LastModifiedOn = dt.Rows[0]["LastModifiedOn"] == null ? "" : dt.Rows[0]["LastModifiedOn"].ToString(),
                             Length = dt.Rows[0]["Length"] == null ? "" : dt.Rows[0]["Length"].ToString(),
@@ -490,8 +490,8 @@ namespace Brarolio.Service_DataAccessLayer
                             Thumbnail = dt.Rows[0]["Thumbnail"] == null ? "" : dt.Rows[0]["Thumbnail"].ToString(),
                             UploadFileId = dt.Rows[0]["UploadFileId"] == null ? "" : dt.Rows[0]["UploadFileId"].ToString(),
                             IsCheckin = dt.Rows[0]["IsCheckIn"] == null ? "" : dt.Rows[0]["IsCheckIn"].ToString(),
-                            IsDeleted = dt.Rows[0]["IsDeleted"] == null ? 0 : Convert.ToInt32(dt.Rows[0]["IsDeleted"]),
-                            IsFolder = dt.Rows[0]["IsFolder"] != null && Convert.ToBoolean(dt.Rows[0]["IsFolder"]),
+                            IsDeleted = dt.Rows[0]["IsDeleted"] == DBNull.Value ? 0 : Convert.ToInt32(dt.Rows[0]["IsDeleted"]),
+                            IsFolder = dt.Rows[0]["IsFolder"] != DBNull.Value && Convert.ToBoolean(dt.Rows[0]["IsFolder"]),
                         });
 
                     }

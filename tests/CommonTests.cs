@@ -44,6 +44,9 @@ namespace Brarolio.Service_DataAccessLayer.Tests
             cmd.Connection = con;
             var onCallers = common.AddUpdateData("dbo.Proc_BOS_Auth_ValidateToken", ref cmd, true, true);
             Assert.Equal((0, "Token is Invalid"), (onCallers.Status, onCallers.RCode));
+
+            var old = common.AddUpdateDataOld("dbo.Proc_BOS_Auth_ValidateToken", TokenCommand(Token), true, true);
+            Assert.Equal((1, 1, "Token is Valid"), (old.Status, old.RData, old.RCode));
         }
 
         [Fact]
@@ -81,6 +84,21 @@ namespace Brarolio.Service_DataAccessLayer.Tests
             Assert.Equal(-1, response.Status);
             Assert.Null(response.RData);
             Assert.Contains("Could not find stored procedure", response.Message);
+
+            var own = common.FetchData("dbo.Proc_Unknown", TokenCommand(Token), true, true);
+            Assert.Equal(-1, own.Status);
+            Assert.Null(own.RData);
+            Assert.Contains("Could not find stored procedure", own.Message);
+        }
+
+        [Fact]
+        public void WriteCallsOfAnUnknownProcedureGiveMinusOne()
+        {
+            Assert.Equal(-1, common.AddUpdateData("dbo.Proc_Unknown", TokenCommand(Token), true, true).Status);
+            Assert.Equal(-1, common.AddUpdateDataOld("dbo.Proc_Unknown", TokenCommand(Token), true, true).Status);
+            Assert.Equal(-1, common.AddUpdateDataGridApi("dbo.Proc_Unknown", TokenCommand(Token), true, true).Data);
+            var cmd = TokenCommand(Token);
+            Assert.Equal(-1, common.AddUpdateDataGridApi("dbo.Proc_Unknown", ref cmd, true, true).Data);
         }
     }
 }
