@@ -132,23 +132,23 @@ namespace Brarolio.Service_DataAccessLayer
 
                             // Any non-zero value maps to true and zero to false. The same pattern
                             // is used for the other flag columns.
-                            objAppointment.WeekDay = (dtCalendarDetails.Rows[i]["WeekDay"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["WeekDay"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.WeekDay = dtCalendarDetails.Rows[i]["WeekDay"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["WeekDay"]) != 0;
 
-                            objAppointment.IsPrivate = (dtCalendarDetails.Rows[i]["IsPrivate"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["IsPrivate"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.IsPrivate = dtCalendarDetails.Rows[i]["IsPrivate"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["IsPrivate"]) != 0;
 
                             if (dtCalendarDetails.Rows[i]["DayInterval"] != DBNull.Value)
                             {
                                 objAppointment.DayInterval = Convert.ToInt32(dtCalendarDetails.Rows[i]["DayInterval"]);
                             }
 
-                            objAppointment.AllDay = (dtCalendarDetails.Rows[i]["AllDay"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["AllDay"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.AllDay = dtCalendarDetails.Rows[i]["AllDay"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["AllDay"]) != 0;
 
                             objAppointment.ClientId = dtCalendarDetails.Rows[i]["ClientID"] == null ? "" : dtCalendarDetails.Rows[i]["ClientID"].ToString();
                             objAppointment.UserUniqueID = dtCalendarDetails.Rows[i]["UserID"] == null ? "" : dtCalendarDetails.Rows[i]["UserID"].ToString();
-                            objAppointment.IsShared = (dtCalendarDetails.Rows[i]["IsShared"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["IsShared"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.IsShared = dtCalendarDetails.Rows[i]["IsShared"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["IsShared"]) != 0;
                             objAppointment.EventType = dtCalendarDetails.Rows[i]["EventType"].ToString() == null ? "" : dtCalendarDetails.Rows[i]["EventType"].ToString();
 
-                            objAppointment.HasAttachment = (dtCalendarDetails.Rows[i]["HasAttachment"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["HasAttachment"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.HasAttachment = dtCalendarDetails.Rows[i]["HasAttachment"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["HasAttachment"]) != 0;
 
                             objAppointment.Priority = dtCalendarDetails.Rows[i]["Priority"] == null ? "" : dtCalendarDetails.Rows[i]["Priority"].ToString();
                             objAppointment.Status = dtCalendarDetails.Rows[i]["Status"] == null ? "" : dtCalendarDetails.Rows[i]["Status"].ToString();
@@ -347,7 +347,7 @@ namespace Brarolio.Service_DataAccessLayer
             {
                 objCon.Close();
             }
-            return objResponse; ;
+            return objResponse;
         }
 
         public ResponseDTO<string> DeleteCalendarEvents(CalendarDTO appointments)
@@ -589,7 +589,7 @@ namespace Brarolio.Service_DataAccessLayer
             {
                 objCon.Close();
             }
-            return objResult; ;
+            return objResult;
         }
 
         /// <summary>
@@ -688,22 +688,22 @@ namespace Brarolio.Service_DataAccessLayer
                                 objAppointment.OccurenceCount = Convert.ToInt32(dtCalendarDetails.Rows[i]["OccurenceCount"]);
                             }
 
-                            objAppointment.WeekDay = (dtCalendarDetails.Rows[i]["WeekDay"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["WeekDay"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.WeekDay = dtCalendarDetails.Rows[i]["WeekDay"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["WeekDay"]) != 0;
 
-                            objAppointment.IsPrivate = (dtCalendarDetails.Rows[i]["IsPrivate"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["IsPrivate"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.IsPrivate = dtCalendarDetails.Rows[i]["IsPrivate"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["IsPrivate"]) != 0;
 
                             if (dtCalendarDetails.Rows[i]["DayInterval"] != DBNull.Value)
                             {
                                 objAppointment.DayInterval = Convert.ToInt32(dtCalendarDetails.Rows[i]["DayInterval"]);
                             }
 
-                            objAppointment.AllDay = (dtCalendarDetails.Rows[i]["AllDay"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["AllDay"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.AllDay = dtCalendarDetails.Rows[i]["AllDay"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["AllDay"]) != 0;
 
                             objAppointment.ClientId = dtCalendarDetails.Rows[i]["ClientID"] == null ? "" : dtCalendarDetails.Rows[i]["ClientID"].ToString();
                             objAppointment.UserUniqueID = dtCalendarDetails.Rows[i]["UserID"] == null ? "" : dtCalendarDetails.Rows[i]["UserID"].ToString();
                             objAppointment.EventType = dtCalendarDetails.Rows[i]["EventType"].ToString() == null ? "" : dtCalendarDetails.Rows[i]["EventType"].ToString();
 
-                            objAppointment.HasAttachment = (dtCalendarDetails.Rows[i]["HasAttachment"] == null ? 0 : Convert.ToInt32(dtCalendarDetails.Rows[i]["HasAttachment"]) == 0 ? 0 : 1) != 0;
+                            objAppointment.HasAttachment = dtCalendarDetails.Rows[i]["HasAttachment"] != null && Convert.ToInt32(dtCalendarDetails.Rows[i]["HasAttachment"]) != 0;
 
                             // Only this method fills CalendarTypeID and CalendarType from the
                             // result.
