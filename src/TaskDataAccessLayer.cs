@@ -65,7 +65,6 @@ namespace Brarolio.Service_DataAccessLayer
                 // null.
                 if (ds != null && ds.RData != null && ds.RData.Tables.Count > 0)
                 {
-                    string rData = string.Empty;
                     DataTable dt = ds.RData.Tables[0];
                     if (dt != null && dt.Rows.Count > 0)
                     {
