@@ -135,8 +135,8 @@ namespace Brarolio.Service_DataAccessLayer
                 // The work order id goes through AddWithValue, so its SQL type is inferred from
                 // the .NET string, here nvarchar. It is not declared as a uniqueidentifier.
                 objSqlCommand.Parameters.AddWithValue("@workorderId", workOrderId);
-                ResponseDTO<int> newFolder = objCommonDataAccess.AddUpdateData("dbo.Proc_FinishUpload_ForArtist", ref objSqlCommand, true, true);
-                updateCls.RData = newFolder.RCode;
+                ResponseDTO<int> finishUpload = objCommonDataAccess.AddUpdateData("dbo.Proc_FinishUpload_ForArtist", ref objSqlCommand, true, true);
+                updateCls.RData = finishUpload.RCode;
                 updateCls.RCode = updateCls.RData;
                 // @statusCode is never added in this method. Reading it after the call relies on
                 // AddUpdateData adding it as an output parameter when its last argument is true. A

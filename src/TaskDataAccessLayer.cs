@@ -209,12 +209,12 @@ namespace Brarolio.Service_DataAccessLayer
                 }
                 // Only the editor path passes four extra parameters. Both procedures must accept
                 // exactly the set built for their branch.
-                ResponseDTO<int> tskId = objCommonDataAccessLayer.AddUpdateData(procedureName, sqlCommand, true, true);
+                ResponseDTO<int> taskResult = objCommonDataAccessLayer.AddUpdateData(procedureName, sqlCommand, true, true);
                 // The result from AddUpdateData is turned into text. If its RData is null for a
                 // reference type this fails; for int it is the numeric result.
-                objResponseDTO.RData = tskId.RData.ToString();
-                objResponseDTO.RCode = tskId.RCode;
-                objResponseDTO.Status = tskId.Status;
+                objResponseDTO.RData = taskResult.RData.ToString();
+                objResponseDTO.RCode = taskResult.RCode;
+                objResponseDTO.Status = taskResult.Status;
             }
             catch (Exception ex)
             {
@@ -254,10 +254,10 @@ namespace Brarolio.Service_DataAccessLayer
                 }
                 // Unclaiming always uses the editor procedure, even for QC-held tasks; only the
                 // task and editor id are sent.
-                ResponseDTO<int> tskId = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_Editors_UnClaimWorkOrder", sqlCommand, true, false);
-                objResponseDTO.RData = tskId.RData.ToString();
-                objResponseDTO.RCode = tskId.RCode;
-                objResponseDTO.Status = tskId.Status;
+                ResponseDTO<int> taskResult = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_Editors_UnClaimWorkOrder", sqlCommand, true, false);
+                objResponseDTO.RData = taskResult.RData.ToString();
+                objResponseDTO.RCode = taskResult.RCode;
+                objResponseDTO.Status = taskResult.Status;
             }
             catch (Exception ex)
             {
@@ -291,12 +291,12 @@ namespace Brarolio.Service_DataAccessLayer
                 // conversion throws and the error response is returned.
                 sqlCommand.Parameters.Add("@userId", SqlDbType.UniqueIdentifier).Value = new Guid(userId);
                 sqlCommand.Parameters.Add("@taskId", SqlDbType.Int).Value = Convert.ToInt32(taskId);
-                ResponseDTO<int> tskId = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_WorkOrderTasks_UpdateStatus", ref sqlCommand, true, true);
+                ResponseDTO<int> taskResult = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_WorkOrderTasks_UpdateStatus", ref sqlCommand, true, true);
                 // This expects AddUpdateData to have added an @returnMessage parameter. If it is
                 // absent, the lookup throws and the catch reports it.
                 objResponseDTO.RData = sqlCommand.Parameters["@returnMessage"].Value.ToString();
-                objResponseDTO.RCode = tskId.RCode;
-                objResponseDTO.Status = tskId.Status;
+                objResponseDTO.RCode = taskResult.RCode;
+                objResponseDTO.Status = taskResult.Status;
             }
             catch (Exception ex)
             {
@@ -334,12 +334,12 @@ namespace Brarolio.Service_DataAccessLayer
                 sqlCommand.Parameters.Add("@workorderId", SqlDbType.UniqueIdentifier).Value = new Guid(workorderId);
                 sqlCommand.Parameters.Add("@userId", SqlDbType.UniqueIdentifier).Value = new Guid(userId);
                 sqlCommand.Parameters.Add("@taskId", SqlDbType.Int).Value = Convert.ToInt32(taskId);
-                ResponseDTO<int> tskId = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_WorkOrder_SubmitToQC", ref sqlCommand, true, true);
+                ResponseDTO<int> taskResult = objCommonDataAccessLayer.AddUpdateData("dbo.Proc_WorkOrder_SubmitToQC", ref sqlCommand, true, true);
                 // The integer result of AddUpdateData is returned as text. No output message is
                 // read here, unlike UpdateStatus.
-                objResponseDTO.RData = tskId.RData.ToString();
-                objResponseDTO.RCode = tskId.RCode;
-                objResponseDTO.Status = tskId.Status;
+                objResponseDTO.RData = taskResult.RData.ToString();
+                objResponseDTO.RCode = taskResult.RCode;
+                objResponseDTO.Status = taskResult.Status;
             }
             catch (Exception ex)
             {
